@@ -1,0 +1,6 @@
+namespace BackOfficeClass.Configuration
+{
+    public class CCategory
+    {
+    }
+}
