@@ -241,7 +241,8 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
     /// <summary>
     /// Every grid row renders one input of each name, in the same order, so the browser posts each
     /// name once with its values joined by commas. Splitting on ',' gives parallel arrays where
-    /// index i in every array belongs to the same shop and sale mode pair.
+    /// index i in every array belongs to the same shop and sale mode pair. The text boxes are read
+    /// value by value instead, as a comma typed into one must not move the values of the rows after it.
     /// </summary>
     protected void saveData()
     {
@@ -290,9 +291,9 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
             // Each hdRowID value has the form "ProductLevelID_SaleModeID", e.g. "3_2" means shop 3
             // with sale mode 2.
             rowIDArr = sRowID.Split(',');
-            warningArr = sWarningArr.Split(',');
-            criticalArr = sCriticalArr.Split(',');
-            timeAfterFinishArr = sTimeAfterFinishArr.Split(',');
+            warningArr = Request.Form.GetValues("txtWarning");
+            criticalArr = Request.Form.GetValues("txtCritical");
+            timeAfterFinishArr = Request.Form.GetValues("txtTimeAfterFinish");
             printToPrinterArr = sPrintToPrinterArr.Split(',');
             printSummaryToPrinterArr = sPrintSummaryToPrinterArr.Split(',');
             summaryPrinterArr = sSummaryPrinterArr.Split(',');
@@ -629,11 +630,11 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
                         // a saved row exists, and its values fill the inputs.
                         if (dtRows.GetUpperBound(0) >= 0)
                         {
-                            // Going through Convert.ToDecimal displays the stored numbers in the
-                            // server culture.
-                            warning = Convert.ToDecimal(dtRows[0]["KDSHeaderWarningTime"]).ToString();
-                            critical = Convert.ToDecimal(dtRows[0]["KDSHeaderCriticalTime"]).ToString();
-                            timeAfterFinish = Convert.ToDecimal(dtRows[0]["DisplayTimeInScreenAfterFinish"]).ToString();
+                            // The stored numbers are displayed in the invariant culture, so that
+                            // toSqlNumber reads them back as the same numbers when the grid is saved.
+                            warning = Convert.ToDecimal(dtRows[0]["KDSHeaderWarningTime"]).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                            critical = Convert.ToDecimal(dtRows[0]["KDSHeaderCriticalTime"]).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                            timeAfterFinish = Convert.ToDecimal(dtRows[0]["DisplayTimeInScreenAfterFinish"]).ToString(System.Globalization.CultureInfo.InvariantCulture);
                         }
                         else
                         {

@@ -169,14 +169,14 @@ public class SettingKDSSaleModePropertyTests
     {
         Sql(Seed);
         this.Report("2");
-        this.Post("btnSave1", ("txtWarning", 1, "4"), ("txtCritical", 1, "8.5"), ("printToPrinter", 1, "1"), ("summary_printer", 1, "1"), ("kdsSummary", 0, "0"));
+        this.Post("btnSave1", ("txtWarning", 0, "1,000"), ("txtWarning", 1, "4"), ("txtCritical", 1, "8.5"), ("printToPrinter", 1, "1"), ("summary_printer", 1, "1"), ("kdsSummary", 0, "0"));
 
-        Assert.Equal("2,1,5.00,10.00,3.00,1,2,1,1,0;2,2,4.00,8.50,2.00,1,0,1,0,0", Settings());
+        Assert.Equal("2,1,1000.00,10.00,3.00,1,2,1,1,0;2,2,4.00,8.50,2.00,1,0,1,0,0", Settings());
         Assert.Contains("alert('แก้ไขข้อมูลสำเร็จ');window.location.href='settingKDSSaleModeProperty.aspx?page=1';", this.html);
 
         this.Get("?page=1");
 
-        Assert.Equal("5.00,4.00", this.Value("txtWarning"));
+        Assert.Equal("1000.00,4.00", this.Value("txtWarning"));
         Assert.Equal("1,1", this.Value("summary_printer"));
         Assert.Equal("0,0", this.Value("kdsSummary"));
     }
