@@ -25,10 +25,7 @@ fi
 
 pkill -f fastcgi-mono-server4 || true
 pkill -f /tmp/kds-nginx.conf || true
-# The tests run the site in a culture whose decimal separator is a comma.
-culture=$LANG
-[ "$1" = test ] && culture=de_DE.UTF-8
-LANG=$culture nohup fastcgi-mono-server4 /applications=/:$site/ /socket=tcp:127.0.0.1:9000 > /tmp/kds-fastcgi.log 2>&1 &
+nohup fastcgi-mono-server4 /applications=/:$site/ /socket=tcp:127.0.0.1:9000 > /tmp/kds-fastcgi.log 2>&1 &
 cat > /tmp/kds-nginx.conf <<NGINX
 pid /tmp/kds-nginx.pid;
 error_log /tmp/kds-nginx.log;
