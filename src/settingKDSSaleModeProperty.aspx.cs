@@ -162,7 +162,7 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
         int page = 1;
         
         shopID = ddListShop.SelectedValue;
-        Session["shopID"] = shopID.ToString();
+        Session["shopID"] = shopID;
 
         DataTable rsShop = new DataTable();
         DataTable rs = new DataTable();
@@ -521,9 +521,9 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
 
         // This is a rounded-up division, e.g. 120 shops gives 2 full pages plus 20 left over, so 3
         // pages.
-        numOfPage = (rsShop.Rows.Count) / (numberPerPage);
+        numOfPage = rsShop.Rows.Count / numberPerPage;
 
-        if (((rsShop.Rows.Count) % (numberPerPage)) != 0)
+        if ((rsShop.Rows.Count % numberPerPage) != 0)
         {
             numOfPage = numOfPage + 1;
         }
@@ -812,8 +812,8 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
                     {
                         if (j == showPageOfStart)
                         {
-                            sb.Append("<a href='settingKDSSaleModeProperty.aspx?page=" + 1 + "' onClick='submitForm();'>first </a>");
-                            sb.Append("<a href='settingKDSSaleModeProperty.aspx?page=" + ((showPageOfStart) - 1) + "' onClick='submitForm();'>... </a>");
+                            sb.Append("<a href='settingKDSSaleModeProperty.aspx?page=1' onClick='submitForm();'>first </a>");
+                            sb.Append("<a href='settingKDSSaleModeProperty.aspx?page=" + (showPageOfStart - 1) + "' onClick='submitForm();'>... </a>");
                         }
                     }
 
@@ -833,7 +833,7 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
                     // final page. They lead to the next window and to the final page.
                     if (j == showPageOfEnd && j != numOfPage)
                     {
-                        sb.Append("<a href='settingKDSSaleModeProperty.aspx?page=" + ((showPageOfEnd) + 1) + "' onClick='submitForm();'> ...</a>");
+                        sb.Append("<a href='settingKDSSaleModeProperty.aspx?page=" + (showPageOfEnd + 1) + "' onClick='submitForm();'> ...</a>");
                         sb.Append("<a href='settingKDSSaleModeProperty.aspx?page=" + numOfPage + "' onClick='submitForm();'> last</a>");
                     }
 
