@@ -211,8 +211,7 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
     /// </summary>
     protected void createKDSSaleModePropertySettingTable(DataTable rsShop, DataTable rsSaleMode, DataTable rsPrinter, DataTable rs, int lang, int page, string shopName)
     {
-        StringBuilder myreportgen = new StringBuilder();
-        myreportgen = this.genKDSSaleModePropertySettingTable(rsShop, rsSaleMode, rsPrinter, rs, lang, page, shopName);
+        StringBuilder myreportgen = this.genKDSSaleModePropertySettingTable(rsShop, rsSaleMode, rsPrinter, rs, lang, page, shopName);
 
         if (rsSaleMode.Rows.Count > 0)
         {
@@ -250,7 +249,6 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
         {
             StringBuilder sb = new StringBuilder();
 
-            string s = "";
             string idList = "";
             string saleModeIdList = "";
             string sRowID = "";
@@ -307,8 +305,7 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
             // the statement.
             for (int i = 0; i < rowIDArr.Length; i++)
             {
-                s = rowIDArr[i];
-                rowIDElem = s.Split('_');
+                rowIDElem = rowIDArr[i].Split('_');
                 
                 if (i != 0)
                 {
@@ -333,8 +330,7 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
 
             for (int i = 0; i < rowIDArr.Length; i++)
             {
-                s = rowIDArr[i];
-                rowIDElem = s.Split('_');
+                rowIDElem = rowIDArr[i].Split('_');
 
                 // An empty warning or critical box is stored as 0.
                 if (warningArr[i] != "")
@@ -407,7 +403,6 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
     protected DataTable getProductLevelData(string shopId)
     {
         string sql = "SELECT * FROM productlevel WHERE deleted=0";
-        DataTable rs = new DataTable();
 
         if (shopId != "-1")
         {
@@ -415,9 +410,8 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
         }
 
         sql = sql + "\r\n AND IsShop = 1";
-        rs = this.db.List(sql, this.conn);
 
-        return rs;
+        return this.db.List(sql, this.conn);
     }
 
     protected DataTable getPrinterData()
@@ -426,19 +420,15 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
         // 0) OR PrinterID = -1, so the row with PrinterID -1 is always listed whatever its Deleted
         // flag.
         string sql = "SELECT * FROM printers WHERE Deleted = 0 AND PrinterID > 0 OR PrinterID = -1";
-        DataTable rs = new DataTable();
-        rs = this.db.List(sql, this.conn);
 
-        return rs;
+        return this.db.List(sql, this.conn);
     }
 
     protected DataTable getSaleModeData()
     {
         string sql = "SELECT * FROM salemode WHERE deleted = 0";
-        DataTable rs = new DataTable();
-        rs = this.db.List(sql, this.conn);
 
-        return rs;
+        return this.db.List(sql, this.conn);
     }
 
     /// <summary>
@@ -450,7 +440,6 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
         string sql = "";
         string saleModeCollect = "";
         int j = 0;
-        DataTable rs = new DataTable();
 
         sql = "SELECT *";
         sql = sql + "\r\n FROM kds_salemodepropertysetting AS smps";
@@ -482,9 +471,7 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
 
         sql = sql + "\r\n ORDER BY smps.ProductLevelID,smps.SaleMode";
 
-        rs = this.db.List(sql, this.conn);
-        
-        return rs;
+        return this.db.List(sql, this.conn);
     }
 
     /// <summary>
