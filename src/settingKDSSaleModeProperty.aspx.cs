@@ -439,7 +439,6 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
     {
         string sql = "";
         string saleModeCollect = "";
-        int j = 0;
 
         sql = "SELECT *";
         sql = sql + "\r\n FROM kds_salemodepropertysetting AS smps";
@@ -456,9 +455,7 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
         {
             for (int i = 0; i < rsSaleMode.Rows.Count; i++)
             {
-                j++;
-
-                if (j != 1)
+                if (i != 0)
                 {
                     saleModeCollect = saleModeCollect + ",";
                 }
@@ -501,7 +498,6 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
         // rows. With 50 shops per page, page 2 covers shops 50 to 99 (counting from zero).
         int startOfData = (page * numberPerPage) - numberPerPage;
         int endOfData = (page * numberPerPage);
-        int num = 0;
         DataRow[] dtRows = null;
 
         this.property.getProperty(this.db, this.conn);
@@ -582,9 +578,8 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
         {
             for (int i = 0; i < rsShop.Rows.Count; i++)
             {
-                // Shops outside the current page still go through the loop so that num advances.
-                // Only their output is skipped.
-                if (num >= startOfData && num < endOfData)
+                // Only the shops of the current page are written.
+                if (i >= startOfData && i < endOfData)
                 {
                     sb.Append("<tr style='min-width:980px;height: 23px; color: White; background-color: #507093;'>");
                     sb.Append("<td colspan='10' align='left'>Shop : " + rsShop.Rows[i]["ProductLevelCode"].ToString() + " " + rsShop.Rows[i]["ProductLevelName"].ToString() + "</td>");
@@ -604,7 +599,7 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
                         rowColor = "style='background-color:#ADD8E6;'";
                     }
 
-                    if (num >= startOfData && num < endOfData)
+                    if (i >= startOfData && i < endOfData)
                     {
                         // DataTable.Select takes an expression on the loaded settings, so this
                         // matches the single saved row for this shop and sale mode. It does not
@@ -768,8 +763,6 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
                         sb.Append("</tr>");
                     }
                 }
-
-                num = num + 1;
             }
 
             // The page links appear only when the shops fill more than one page.
