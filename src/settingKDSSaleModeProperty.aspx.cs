@@ -478,7 +478,7 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
     protected StringBuilder genKDSSaleModePropertySettingTable(DataTable rsShop, DataTable rsSaleMode, DataTable rsPrinter, DataTable rs, int lang, int page, string shopName)
     {
         StringBuilder sb = new StringBuilder();
-        string s = "No data.";
+        string noData = "No data.";
         string condition = "";
         string printToPrinterList = "";
         string printSummaryToPrinterList = "";
@@ -513,7 +513,7 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
 
         if (lang == 2)
         {
-            s = "ไม่มีข้อมูล";
+            noData = "ไม่มีข้อมูล";
         }
 
         printToPrinterList = printToPrinterList + "<option value='0'>No</option>";
@@ -571,7 +571,7 @@ public partial class Preferences_settingKDSSaleModeProperty : System.Web.UI.Page
         if (rsShop.Rows.Count == 0)
         {
             sb.Append("<tr style='min-width:980px;height: 23px;'>");
-            sb.Append("<td colspan='10' align='center'>" + s + "</td>");
+            sb.Append("<td colspan='10' align='center'>" + noData + "</td>");
             sb.Append("</tr>");
         }
         else
